@@ -37,6 +37,27 @@ namespace ODINAgent
         public RegFileSettings RegFileSettings { get; set; }
     }
 
+    public class LoginSettings
+    {
+        public string MemberName { get; set; }
+
+        public string RemoteFilePath { get; set; }
+
+        public string S3accessKey { get; set; }
+
+        public string S3secretKey { get; set; }
+
+        public string S3bucketName { get; set; }
+
+        public string IpAddress { get; set; }
+
+        public int port { get; set; }
+
+        public string Username { get; set; }
+
+        public string Password { get; set; }
+    }
+
     public class LauncherexeName
     {
         public string DIET { get; set; }
