@@ -58,7 +58,7 @@ start_servers()
         [ -e /tmp/.X11-unix/X77 ] || { Xvfb :77 -screen 0 1024x768x24 > /dev/null 2>&1 & }
     fi
     for i in $(seq 50); do
-        listening $S3_PORT && listening $SFTP_PORT && [ -e /tmp/.X11-unix/X${DISPLAY#:} ] && return
+        listening $S3_PORT && listening $SFTP_PORT && xdotool getdisplaygeometry > /dev/null 2>&1 && return
         sleep 0.2
     done
     echo "the servers did not start" >&2
@@ -116,6 +116,12 @@ publish_remote()
     chmod -R a+rX "$WORK/sftp"
 }
 
+# reg_file <key under HKEY_LOCAL_MACHINE> <name> <value>: a .reg file that sets one string value.
+reg_file()
+{
+    printf 'Windows Registry Editor Version 5.00\n\n[HKEY_LOCAL_MACHINE\\%s]\n"%s"="%s"\n' "$1" "$2" "$3"
+}
+
 # new_install <folder> [exe name] [registry key]: a fresh client install that the registry's Path names.
 new_install()
 {
@@ -129,12 +135,11 @@ new_install()
     version_json 1.0.0.0.1 1.0.0.0 > "$dir/Version.json"
     echo "1.0.0.0.1" > "$dir/Client.txt"
     for bits in 32 64; do
-        printf 'Windows Registry Editor Version 5.00\n\n[HKEY_LOCAL_MACHINE\\SOFTWARE\\ODIN Settings]\n"Imported"="%s"\n' \
-            "$dir/$base$bits.reg" > "$dir/$base$bits.reg"
+        reg_file 'SOFTWARE\ODIN Settings' Imported "$dir/$base$bits.reg" > "$dir/$base$bits.reg"
     done
     printf '#!/bin/sh\necho "update batch ran" >> "%s/batch.txt"\n' "$dir" > "$dir/UpdateLauncher.bat"
     chmod +x "$dir/UpdateLauncher.bat"
-    printf 'Windows Registry Editor Version 5.00\n\n[HKEY_LOCAL_MACHINE\\%s]\n"Path"="%s"\n' "$key" "$dir" > "$WORK/install.reg"
+    reg_file "$key" Path "$dir" > "$WORK/install.reg"
     mono "$STUBS/regedit/bin/Debug/net48/regedit.exe" /S "$WORK/install.reg"
 }
 

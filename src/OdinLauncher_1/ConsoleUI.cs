@@ -14,6 +14,7 @@ namespace OdinLauncher_1
         private Form form;
         private TextBox textBox;
         private bool closed;
+        private readonly object sync = new object();
 
         public ConsoleUI()
         {
@@ -32,7 +33,7 @@ namespace OdinLauncher_1
                 form.Load += (sender, e) => shown.Set();
                 form.FormClosed += (sender, e) =>
                 {
-                    lock (this)
+                    lock (sync)
                     {
                         closed = true;
                     }
@@ -46,7 +47,7 @@ namespace OdinLauncher_1
 
         public void LogMessage(string message)
         {
-            lock (this)
+            lock (sync)
             {
                 if (!closed)
                 {
@@ -57,7 +58,7 @@ namespace OdinLauncher_1
 
         public void Dispose()
         {
-            lock (this)
+            lock (sync)
             {
                 if (!closed)
                 {

@@ -68,7 +68,11 @@ namespace Chilkat
 
         public bool InitializeSftp()
         {
-            return client != null && client.IsConnected || Fail("Not authenticated.");
+            if (client == null || !client.IsConnected)
+            {
+                return Fail("Not authenticated.");
+            }
+            return true;
         }
 
         public bool DownloadFileByName(string remoteFilePath, string localFilePath)
