@@ -55,7 +55,7 @@ start_servers()
     fi
     if [ -z "$DISPLAY" ]; then
         export DISPLAY=:77
-        [ -e /tmp/.X11-unix/X77 ] || { Xvfb :77 -screen 0 1024x768x24 > /dev/null 2>&1 & }
+        xdotool getdisplaygeometry > /dev/null 2>&1 || { Xvfb :77 -screen 0 1024x768x24 > /dev/null 2>&1 & }
     fi
     for i in $(seq 50); do
         listening $S3_PORT && listening $SFTP_PORT && xdotool getdisplaygeometry > /dev/null 2>&1 && return
