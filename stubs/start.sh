@@ -16,8 +16,9 @@ export MONO_IOMAP=all AWS_ENDPOINT_URL_S3=http://127.0.0.1:$S3_PORT
 
 install_packages()
 {
-    dpkg -s mono-complete xvfb xdotool openssh-server > /dev/null 2>&1 ||
-        { apt-get update -qq && apt-get install -y -qq mono-complete xvfb xdotool openssh-server > /dev/null; }
+    local packages="mono-complete xvfb xdotool openssh-server"
+    command -v aws > /dev/null || packages="$packages awscli"
+    dpkg -s $packages > /dev/null 2>&1 || { apt-get update -qq && apt-get install -y -qq $packages > /dev/null; }
     [ -d "$STUBS/node_modules/s3rver" ] || npm ci --prefix "$STUBS" --no-audit --no-fund > /dev/null
 }
 
