@@ -75,13 +75,24 @@ set_config "$L" SourceType SFTP
 launch No
 check "member settings and the data from SFTP" \
     'grep -q "\"SourceType\":\"SFTP\"" "$L/MemberConfig.json" && [ -f "$I/Masters/NSECM.txt" ]'
-check "client update on No: the install is unchanged" \
-    'logged "User skipped the update exe" && grep -q "^1.0.0.0.1$" "$I/Client.txt" && [ -z "$(ls "$I/Backup")" ]'
+check "client update on No: the install is unchanged, and its Version.json keeps the installed version" \
+    'logged "User skipped the update exe" && grep -q "^1.0.0.0.1$" "$I/Client.txt" && [ -z "$(ls "$I/Backup")" ] &&
+    grep -q "\"Diet\":{\"version\":\"1.0.0.0.1\"" "$I/Version.json"'
 
 fresh DIET
 AWS_ENDPOINT_URL_S3=http://127.0.0.1:1 launch Yes
-check "S3 unreachable: the connectivity failure is told and the installed client starts" \
-    'logged "FUNCTION NAME :- S3download" && grep -q "OdinDiet.exe started" "$I/started.txt" && [ ! -f "$L/MemberConfig.json" ]'
+check "S3 unreachable: the connectivity failure is told and the installed client starts once" \
+    'logged "FUNCTION NAME :- S3download" && [ "$(cat "$I/started.txt")" = "OdinDiet.exe started" ] && [ ! -f "$L/MemberConfig.json" ]'
+
+fresh DIET
+rm "$L/regedit.exe"
+launch Yes &
+for i in $(seq 120); do logged "FUNCTION NAME :- Startexe" 2> /dev/null && break; sleep 1; done
+sleep 1
+check "start the client without regedit.exe: the error is told once and the launcher does not try again" \
+    '[ "$(grep -c "FUNCTION NAME :- Startexe" "$L"/LauncherLogs/*.txt)" -eq 1 ]'
+pkill -f "mono OdinLauncher.exe"
+wait $!
 
 fresh DIET
 rm "$L/Config.json"

@@ -466,7 +466,7 @@ namespace OdinLauncher_1
                     string strbucketname = membersettings.S3bucketName;
                     remotedir = membersettings.RemoteFilePath + @"Version.json";
                     
-                    localdir = Path.Combine(InstallationPath, "Version.json");
+                    localdir = Path.Combine(InstallationPath, "RemoteVersion.json");
                     WriteLog("LauncherProcess", "step 2:", "versionFilePath :" + localdir);
                     consoleUI.LogMessage("Downloading version.json..");
 
@@ -766,6 +766,7 @@ namespace OdinLauncher_1
                                             //extract zip
                                             UnzipBinaries(InstallationPath + sftpZipName);
                                             consoleUI.LogMessage("Unzip latest exe successfully done..");
+                                            File.Copy(localdir, Path.Combine(InstallationPath, "Version.json"), true);
                                             WriteLog("Launcher process", "step 16:", "Successfully Launching :" + exename);
 
                                         }
@@ -917,7 +918,6 @@ namespace OdinLauncher_1
             {
                 WriteLog("Startexe", "Startexe", ex.Message);
                 consoleUI.LogMessage("Something went wrong.Contact Administrator." + ex);
-                startexe();
 
             }
         }
@@ -1437,7 +1437,6 @@ namespace OdinLauncher_1
                 WriteLog("S3download", "S3download", strexception);
                 consoleUI.LogMessage("Something went wrong.Contact Administrator." + strexception);
                 MessageBox.Show("Due to endpoint connectivity failure, the latest files could not be downloaded.Something went wrong.Contact Administrator.");
-                startexe();
                 consoleUI.Dispose();
             }
         }
@@ -1509,7 +1508,6 @@ namespace OdinLauncher_1
                     WriteLog("S3download", "S3download", strexception);
                     consoleUI.LogMessage("Something went wrong.Contact Administrator." + strexception);
                     MessageBox.Show("Due to endpoint connectivity failure, the latest files could not be downloaded.Something went wrong.Contact Administrator.");
-                    startexe();
                     consoleUI.Dispose();
                 }
             }
