@@ -79,6 +79,16 @@ check "client update on No: the install is unchanged, and its Version.json keeps
     'logged "User skipped the update exe" && grep -q "^1.0.0.0.1$" "$I/Client.txt" && [ -z "$(ls "$I/Backup")" ] &&
     grep -q "\"Diet\":{\"version\":\"1.0.0.0.1\"" "$I/Version.json"'
 
+Z=$WORK/sftp/ODIN/Diet/OdinDiet.zip
+cp "$Z" "$WORK/OdinDiet.zip"
+python3 -c 'import sys, zipfile; zipfile.ZipFile(sys.argv[1], "a").writestr("Plugins/Chart.dll", "chart")' "$Z"
+fresh DIET
+set_config "$L" SourceType SFTP
+launch Yes
+check "client update whose zip fails to unzip: the failure is logged and Version.json keeps the installed version" \
+    'logged "FUNCTION NAME :- UnZipFile" && grep -q "\"Diet\":{\"version\":\"1.0.0.0.1\"" "$I/Version.json"'
+mv "$WORK/OdinDiet.zip" "$Z"
+
 fresh DIET
 AWS_ENDPOINT_URL_S3=http://127.0.0.1:1 launch Yes
 check "S3 unreachable: the connectivity failure is told and the installed client starts once" \

@@ -764,9 +764,11 @@ namespace OdinLauncher_1
                                             WriteLog("Launcher process", "step 15:", "Unzip latest exe Started");
                                             consoleUI.LogMessage("Unzip latest exe Started..");
                                             //extract zip
-                                            UnzipBinaries(InstallationPath + sftpZipName);
-                                            consoleUI.LogMessage("Unzip latest exe successfully done..");
-                                            File.Copy(localdir, Path.Combine(InstallationPath, "Version.json"), true);
+                                            if (UnzipBinaries(InstallationPath + sftpZipName))
+                                            {
+                                                consoleUI.LogMessage("Unzip latest exe successfully done..");
+                                                File.Copy(localdir, Path.Combine(InstallationPath, "Version.json"), true);
+                                            }
                                             WriteLog("Launcher process", "step 16:", "Successfully Launching :" + exename);
 
                                         }
@@ -1190,7 +1192,7 @@ namespace OdinLauncher_1
 
             return result;
         }
-        public static void UnzipBinaries(String zipfilepath)
+        public static bool UnzipBinaries(String zipfilepath)
         {
 
             try
@@ -1265,7 +1267,9 @@ namespace OdinLauncher_1
             {
                 WriteLog("ODINAgent", "UnZipFile", ex.Message);
                 consoleUI.LogMessage("Something went wrong.Contact Administrator." + ex);
+                return false;
             }
+            return true;
 
         }
 
