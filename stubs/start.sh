@@ -45,7 +45,7 @@ start_servers()
         "$STUBS/node_modules/.bin/s3rver" -d "$WORK/s3" -a 127.0.0.1 -p $S3_PORT -s --configure-bucket odin > "$WORK/s3rver.log" 2>&1 &
     fi
     if ! listening $SFTP_PORT; then
-        id odin > /dev/null 2>&1 || useradd -M -d "$WORK/sftp" -s /usr/sbin/nologin odin
+        id odin > /dev/null 2>&1 && usermod -d "$WORK/sftp" odin || useradd -M -d "$WORK/sftp" -s /usr/sbin/nologin odin
         echo "odin:$SFTP_PASSWORD" | chpasswd
         [ -f "$WORK/ssh_host_ed25519_key" ] || ssh-keygen -q -t ed25519 -N '' -f "$WORK/ssh_host_ed25519_key"
         printf '%s\n' "ListenAddress 127.0.0.1" "Port $SFTP_PORT" "HostKey $WORK/ssh_host_ed25519_key" \
