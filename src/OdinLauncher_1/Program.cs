@@ -68,8 +68,6 @@ namespace OdinLauncher_1
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
-            Application.EnableVisualStyles();
-            Application.SetCompatibleTextRenderingDefault(false);
             Application.ApplicationExit += new EventHandler(OnApplicationExit);
 
             consoleUI = new ConsoleUI(); // Initialize the console UI
