@@ -330,18 +330,18 @@ namespace OdinLauncher_1
                                 value = value.ToString() + "\\";
                             }
 
-                            InstallationPath = Path.Combine(new String[] { value.ToString() });
+                            InstallationPath = Path.Combine(value.ToString());
                             Masterpath = Path.Combine(value.ToString(), "Masters");
                             backuppath = Path.Combine(value.ToString(), "Backup");
                             ErrorCodespath = Path.Combine(value.ToString(), "ErrorCodes");
                             BhavCopypath = Path.Combine(value.ToString(), "BhavCopy");
-                            WriteLog("GetVersionDetails", "InstallationPath", InstallationPath.ToString());
-                            exeversion = GetRemoteVersion(System.IO.Path.Combine(InstallationPath.ToString(), "Version.json"));
+                            WriteLog("GetVersionDetails", "InstallationPath", InstallationPath);
+                            exeversion = GetRemoteVersion(System.IO.Path.Combine(InstallationPath, "Version.json"));
                             consoleUI.LogMessage("InstallationPath.." + InstallationPath);
                             if (System.IO.Directory.Exists(InstallationPath + @"\Launcher"))
                             {
                                 DirectoryInfo dir = new DirectoryInfo(InstallationPath + @"\Launcher");
-                                Local_launcherversion = FileVersionInfo.GetVersionInfo(dir.GetFiles("*OdinLauncher.exe*")[0].FullName.ToString()).FileVersion;
+                                Local_launcherversion = FileVersionInfo.GetVersionInfo(dir.GetFiles("*OdinLauncher.exe*")[0].FullName).FileVersion;
                             }
 
                             WriteLog("GetVersionDetails", "step 1:", "Launcherversion :" + Local_launcherversion + "Local " + exename + " Version" + exeversion);
@@ -841,13 +841,10 @@ namespace OdinLauncher_1
 
         }
 
-        public static void MoveErrroCodefiles(string errocodepath, string masterpath)
+        public static void MoveErrroCodefiles(string errorFolderPath, string masterFolderPath)
         {
             try
             {
-                string masterFolderPath = masterpath;
-                string errorFolderPath = errocodepath;
-
                 if (System.IO.Directory.Exists(masterFolderPath) && System.IO.Directory.Exists(errorFolderPath))
                 {
                     // Get all the .dat files in the Master folder
@@ -1368,7 +1365,7 @@ namespace OdinLauncher_1
 
             string sYear = "Log" + DateTime.Now.ToString("ddMMyyyy");
             StreamWriter writer = new StreamWriter(sLogPath + sYear + ".txt", true);
-            writer.WriteLine(sErrorTime.ToString());
+            writer.WriteLine(sErrorTime);
             writer.WriteLine(new string(' ', 80));
             writer.Close();
         }
