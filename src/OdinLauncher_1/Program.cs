@@ -393,7 +393,7 @@ namespace OdinLauncher_1
                         }
                         break;
                     case "S3":
-                        await S3Dowloadfiles(remotedir, localdir);
+                        await S3Downloadfiles(remotedir, localdir);
                         WriteLog("LauncherProcess", "S3connectFlag :" , S3connectFlag.ToString());
                         if (S3connectFlag)
                         {
@@ -405,7 +405,7 @@ namespace OdinLauncher_1
 
                         break;
                     default:
-                        await S3Dowloadfiles(remotedir, localdir);
+                        await S3Downloadfiles(remotedir, localdir);
                         WriteLog("LauncherProcess", "S3connectFlag1 :" , S3connectFlag.ToString());
                         if (!S3connectFlag)
                         {
@@ -484,7 +484,7 @@ namespace OdinLauncher_1
                             }
                             break;
                         case "S3":
-                           await  S3Dowloadfiles(remotedir, localdir);
+                           await  S3Downloadfiles(remotedir, localdir);
                             if (S3connectFlag)
                             {
                                 MemberjsonData.SourceType = "S3";
@@ -495,7 +495,7 @@ namespace OdinLauncher_1
 
                             break;
                         default:
-                            await S3Dowloadfiles(remotedir, localdir);
+                            await S3Downloadfiles(remotedir, localdir);
                            if(!S3connectFlag)
                             {
                                 sftpresult = SFTPConnect();
@@ -519,12 +519,12 @@ namespace OdinLauncher_1
 
                     if (System.IO.File.Exists(localdir))
                     {
-                        string remoterversion = GetRemoteVersion(localdir);
-                        if (remoterversion != null && exeversion != null)
+                        string remoteversion = GetRemoteVersion(localdir);
+                        if (remoteversion != null && exeversion != null)
                         {
                             //compare local and remote version of exe
                             bool launcherresult = false;
-                            WriteLog("GetRemoteversion", "step 3:", "remote_launcherversion :" + remote_launcherversion + "Exe_remoterversion :" + remoterversion);
+                            WriteLog("GetRemoteversion", "step 3:", "remote_launcherversion :" + remote_launcherversion + "Exe_remoterversion :" + remoteversion);
                             if (!string.IsNullOrEmpty(remote_launcherversion) && !string.IsNullOrEmpty(Local_launcherversion))
                             {
                                 launcherresult = compareversion(remote_launcherversion, Local_launcherversion);
@@ -546,7 +546,7 @@ namespace OdinLauncher_1
                                 }
                                 else
                                 {
-                                    await S3Dowloadfiles(remotelauncherpath, localFilePath, straccesskey, strsecretkey, strbucketname);
+                                    await S3Downloadfiles(remotelauncherpath, localFilePath, straccesskey, strsecretkey, strbucketname);
                                 }
 
                                 if (File.Exists(localFilePath))
@@ -592,7 +592,7 @@ namespace OdinLauncher_1
                                 {
                                     consoleUI.LogMessage("Master Files Downloading started..");
                                     string TempZip = localmasterpath + ".part";
-                                    await S3Dowloadfiles(remotemasterpath, TempZip, straccesskey, strsecretkey, strbucketname);
+                                    await S3Downloadfiles(remotemasterpath, TempZip, straccesskey, strsecretkey, strbucketname);
                                     WriteLog("Launcher process", "step 7:", "Master Files Downloaded");
                                     if (File.Exists(TempZip))
                                     {
@@ -630,7 +630,7 @@ namespace OdinLauncher_1
                                     else if (MemberjsonData.SourceType == "S3")
                                     {
                                         consoleUI.LogMessage("ErrorCodes Files Downloading started..");
-                                        await S3Dowloadfiles(remoteErrorcodepath, localErrorcodepath, straccesskey, strsecretkey, strbucketname);
+                                        await S3Downloadfiles(remoteErrorcodepath, localErrorcodepath, straccesskey, strsecretkey, strbucketname);
                                         WriteLog("Launcher process", "step 7:", "ErrorCodes Files Downloaded");
                                         consoleUI.LogMessage("ErrorCodes Files Download completed.");
                                     }
@@ -658,7 +658,7 @@ namespace OdinLauncher_1
                                     else if (MemberjsonData.SourceType == "S3")
                                     {
                                         consoleUI.LogMessage("BhavCopy Files Downloading started..");
-                                        await S3Dowloadfiles(remoteBhavCopypath, localBhavCopypath, straccesskey, strsecretkey, strbucketname);
+                                        await S3Downloadfiles(remoteBhavCopypath, localBhavCopypath, straccesskey, strsecretkey, strbucketname);
                                         WriteLog("Launcher process", "step 7:", "BhavCopy Files Downloaded");
                                         consoleUI.LogMessage("BhavCopy Files Download completed.");
                                     }
@@ -688,7 +688,7 @@ namespace OdinLauncher_1
                                     else if (MemberjsonData.SourceType == "S3")
                                     {
                                         consoleUI.LogMessage("Misc Files Downloading started..");
-                                        await S3Dowloadfiles(remoteMiscpath, localMiscpath, straccesskey, strsecretkey, strbucketname);
+                                        await S3Downloadfiles(remoteMiscpath, localMiscpath, straccesskey, strsecretkey, strbucketname);
                                         WriteLog("Launcher process", "step 7:", "Misc Files Downloaded");
                                         consoleUI.LogMessage("Misc Files Download completed.");
                                     }
@@ -715,9 +715,9 @@ namespace OdinLauncher_1
                             //exe version
                             bool exeresult = false;
 
-                            if(!string.IsNullOrEmpty(remoterversion) && !string.IsNullOrEmpty(exeversion))
+                            if(!string.IsNullOrEmpty(remoteversion) && !string.IsNullOrEmpty(exeversion))
                             {
-                                exeresult = compareversion(remoterversion, exeversion);
+                                exeresult = compareversion(remoteversion, exeversion);
                             }
                             WriteLog("Launcher process", "step 10:", "Exe Version Need to update :" + exeresult.ToString());
                             consoleUI.LogMessage("Higher version Application is Available  :" + exeresult.ToString());
@@ -744,7 +744,7 @@ namespace OdinLauncher_1
                                     }
                                     else
                                     {
-                                        await S3Dowloadfiles(zippath, localpath, straccesskey, strsecretkey, strbucketname);
+                                        await S3Downloadfiles(zippath, localpath, straccesskey, strsecretkey, strbucketname);
                                         
                                     }
                                     if (File.Exists(localpath))
@@ -841,7 +841,7 @@ namespace OdinLauncher_1
 
         }
 
-        public static void MoveErrroCodefiles(string errorFolderPath, string masterFolderPath)
+        public static void MoveErrorCodefiles(string errorFolderPath, string masterFolderPath)
         {
             try
             {
@@ -937,7 +937,7 @@ namespace OdinLauncher_1
         public static bool SFTPConnect()
         {
             LoginSettings settings = jsonData.LoginSettings;
-            bool falg = false;
+            bool flag = false;
 
             sftp = new Chilkat.SFtp();
             sftp.ConnectTimeoutMs = 600000;
@@ -948,62 +948,62 @@ namespace OdinLauncher_1
             String password = DecryptString(settings.Password);
 
             sftp.UnlockComponent("<CHILKAT-UNLOCK-CODE>");
-            falg = sftp.Connect(ipaddress, port);
-            if (falg != true)
+            flag = sftp.Connect(ipaddress, port);
+            if (flag != true)
             {
                 System.Console.WriteLine(sftp.LastErrorText);
                 WriteLog("LauncherProcess", "SFTP Login :", "error :" + sftp.LastErrorText);
-                falg = false;
+                flag = false;
             }
 
-            falg = sftp.AuthenticatePw(username, password);
-            if (falg != true)
+            flag = sftp.AuthenticatePw(username, password);
+            if (flag != true)
             {
                 System.Console.WriteLine(sftp.LastErrorText);
-                falg = false;
+                flag = false;
             }
 
-            falg = sftp.InitializeSftp();
-            if (falg != true)
+            flag = sftp.InitializeSftp();
+            if (flag != true)
             {
                 System.Console.WriteLine(sftp.LastErrorText);
-                falg = false;
+                flag = false;
             }
-            WriteLog("LauncherProcess", "SFTP Login 2:", "success :" + falg);
+            WriteLog("LauncherProcess", "SFTP Login 2:", "success :" + flag);
 
-            return falg;
+            return flag;
         }
 
         public static string GetRemoteVersion(string versionpath)
         {
             string textcontent = System.IO.File.ReadAllText(versionpath);
             WriteLog("LauncherProcess", "GetRemoteVersion", "versionpath :" + versionpath);
-            string remotevesrion = "";
+            string remoteversion = "";
             if (textcontent != "")
             {
                 VersionData versionData = JsonConvert.DeserializeObject<VersionData>(textcontent);
 
                 if (jsonData.LauncherType == "DIET")
                 {
-                    remotevesrion = versionData.Diet.version;
+                    remoteversion = versionData.Diet.version;
 
                     remote_exeupdateflag = versionData.Diet.updateflag;
                 }
                 else if (jsonData.LauncherType == "TWS")
                 {
-                    remotevesrion = versionData.TWS.version;
+                    remoteversion = versionData.TWS.version;
 
                     remote_exeupdateflag = versionData.TWS.updateflag;
                 }
                 else if (jsonData.LauncherType == "CNT")
                 {
-                    remotevesrion = versionData.CNT.version;
+                    remoteversion = versionData.CNT.version;
 
                     remote_exeupdateflag = versionData.CNT.updateflag;
                 }
                 else if (jsonData.LauncherType == "ADMIN")
                 {
-                    remotevesrion = versionData.Admin.version;
+                    remoteversion = versionData.Admin.version;
 
                     remote_exeupdateflag = versionData.Admin.updateflag;
                 }
@@ -1013,7 +1013,7 @@ namespace OdinLauncher_1
                 }
 
             }
-            return remotevesrion;
+            return remoteversion;
         }
 
 
@@ -1370,7 +1370,7 @@ namespace OdinLauncher_1
             writer.Close();
         }
 
-        private static async Task S3Dowloadfiles(string objectKey, string localFilePath)
+        private static async Task S3Downloadfiles(string objectKey, string localFilePath)
         {
             bool strconnect = false;
             bool strsftpconnect = false;
@@ -1440,7 +1440,7 @@ namespace OdinLauncher_1
             }
         }
 
-        private static async Task S3Dowloadfiles(string objectKey, string localFilePath,string accessKey,string secretKey, string bucketName)
+        private static async Task S3Downloadfiles(string objectKey, string localFilePath,string accessKey,string secretKey, string bucketName)
         {
             bool strconnect= false ;
             bool strsftpconnect = false;
