@@ -1032,20 +1032,20 @@ namespace OdinLauncher_1
             int remote_versioncount = remoteversion.Count(C => C == '.');
             if (Local_versioncount < 4 && remote_versioncount < 4)
             {
-                var remoteversionturpleString = new Version(remoteversion);
-                var localversionturpleString = new Version(localversion);
+                var remoteVersionNumber = new Version(remoteversion);
+                var localVersionNumber = new Version(localversion);
 
-                if (remoteversionturpleString.CompareTo(localversionturpleString) != 0)
+                if (remoteVersionNumber.CompareTo(localVersionNumber) != 0)
                 {
                     updateflag = true;
                 }
             }
             else
             {
-                var remoteversionturpleString = new Version(remoteversion.Remove(remoteversion.LastIndexOf('.'), 1));
-                var localversionturpleString = new Version(localversion.Remove(localversion.LastIndexOf('.'), 1));
+                var remoteVersionNumber = new Version(remoteversion.Remove(remoteversion.LastIndexOf('.'), 1));
+                var localVersionNumber = new Version(localversion.Remove(localversion.LastIndexOf('.'), 1));
 
-                if (remoteversionturpleString.CompareTo(localversionturpleString) != 0)
+                if (remoteVersionNumber.CompareTo(localVersionNumber) != 0)
                 {
                     updateflag = true;
                 }
@@ -1363,8 +1363,8 @@ namespace OdinLauncher_1
                 sLogPath += @"\";
             }
 
-            string sYear = "Log" + DateTime.Now.ToString("ddMMyyyy");
-            StreamWriter writer = new StreamWriter(sLogPath + sYear + ".txt", true);
+            string sLogFileName = "Log" + DateTime.Now.ToString("ddMMyyyy");
+            StreamWriter writer = new StreamWriter(sLogPath + sLogFileName + ".txt", true);
             writer.WriteLine(sErrorTime);
             writer.WriteLine(new string(' ', 80));
             writer.Close();
@@ -1372,8 +1372,8 @@ namespace OdinLauncher_1
 
         private static async Task S3Downloadfiles(string objectKey, string localFilePath)
         {
-            bool strconnect = false;
-            bool strsftpconnect = false;
+            bool s3connected = false;
+            bool sftpconnected = false;
             string strexception = "";
             // Initialize AWS S3 client
 
@@ -1396,12 +1396,12 @@ namespace OdinLauncher_1
                     await responseStream.CopyToAsync(fileStream);
                     Console.WriteLine($"File downloaded to: {localFilePath}");
                 }
-                strconnect = true;
+                s3connected = true;
             }catch (AmazonS3Exception s3Ex)
             {
                 if (!s3Ex.ErrorCode.Contains("Proxy"))
                 {
-                    strconnect = true;
+                    s3connected = true;
                     strexception = s3Ex.Message;
                     WriteLog("S3download", "S3bucket Path not exist", "bucketName:" + bucketName + " S3path :" + objectKey + ", " + strexception);
                     consoleUI.LogMessage(" S3bucket Path not exist" + strexception);
@@ -1411,8 +1411,8 @@ namespace OdinLauncher_1
                     strexception = s3Ex.Message;
                     WriteLog("S3download", "S3bucket Not Connecting", "bucketName:" + bucketName + " S3path :" + objectKey + ", " + strexception);
                     consoleUI.LogMessage("S3bucket not connecting." + strexception);
-                    strsftpconnect = SFTPConnect();
-                    if (strsftpconnect && S3connectFlag)
+                    sftpconnected = SFTPConnect();
+                    if (sftpconnected && S3connectFlag)
                     {
                         S3connectFlag = false;
                     }
@@ -1431,7 +1431,7 @@ namespace OdinLauncher_1
             {
                 s3Client.Dispose();
             }
-            if (!strconnect && !strsftpconnect)
+            if (!s3connected && !sftpconnected)
             {
                 WriteLog("S3download", "S3download", strexception);
                 consoleUI.LogMessage("Something went wrong.Contact Administrator." + strexception);
@@ -1442,8 +1442,8 @@ namespace OdinLauncher_1
 
         private static async Task S3Downloadfiles(string objectKey, string localFilePath,string accessKey,string secretKey, string bucketName)
         {
-            bool strconnect= false ;
-            bool strsftpconnect = false;
+            bool s3connected= false ;
+            bool sftpconnected = false;
             string strexception = "";
             if (!string.IsNullOrEmpty(accessKey) && !string.IsNullOrEmpty(secretKey) && !string.IsNullOrEmpty(bucketName))
             {
@@ -1466,13 +1466,13 @@ namespace OdinLauncher_1
                         await responseStream.CopyToAsync(fileStream);
                         Console.WriteLine($"File downloaded to: {localFilePath}");
                     }
-                    strconnect = true;
+                    s3connected = true;
                 }
                 catch (AmazonS3Exception s3Ex)
                 {
                     if (!s3Ex.ErrorCode.Contains("Proxy"))
                     {
-                        strconnect = true;
+                        s3connected = true;
                        
                         strexception = s3Ex.Message;
                         WriteLog("S3download", "S3bucket Path not exist", "bucketName:" + bucketName + " S3path :" + objectKey+", "+strexception);
@@ -1483,8 +1483,8 @@ namespace OdinLauncher_1
                         strexception = s3Ex.Message;
                         WriteLog("S3download", "S3bucket Not Connecting", "bucketName:" + bucketName + " S3path :" + objectKey + ", "+strexception);
                         consoleUI.LogMessage("S3bucket not connecting." + strexception);
-                        strsftpconnect = SFTPConnect(); 
-                        if (strsftpconnect && S3connectFlag)
+                        sftpconnected = SFTPConnect(); 
+                        if (sftpconnected && S3connectFlag)
                         {
                             S3connectFlag = false;
                         }
@@ -1502,7 +1502,7 @@ namespace OdinLauncher_1
                 {
                     s3Client.Dispose();
                 }
-                if (!strconnect && !strsftpconnect)
+                if (!s3connected && !sftpconnected)
                 {
                     WriteLog("S3download", "S3download", strexception);
                     consoleUI.LogMessage("Something went wrong.Contact Administrator." + strexception);
